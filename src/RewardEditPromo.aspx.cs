@@ -31,17 +31,21 @@ public partial class RewardEditPromo : System.Web.UI.Page
         if (!IsPostBack)
         {
 
-            if (Request.QueryString["KeyID"].ToString() != "" || Request.QueryString["KeyID"].ToString() != null)
+            if (Request.QueryString["KeyID"] != null && Request.QueryString["KeyID"].ToString() != "")
             {
                 string KeyID = Request.QueryString["KeyID"].ToString();
                 DataTable Dt;
                 getDdlRewardType();
                 getDdlRoundingUpType();
                 Dt = getDetailReward(KeyID);
-                Session["typeReward"] = Dt.Rows[0]["BaseOnID"].ToString();
-                Session["RewardID"] = Dt.Rows[0]["RewardSettingID"].ToString();
-                setRewardToForm(Dt);
+                if (Dt.Rows.Count > 0)
+                {
+                    ViewState["typeReward"] = Dt.Rows[0]["BaseOnID"].ToString();
+                    ViewState["RewardID"] = Dt.Rows[0]["RewardSettingID"].ToString();
+                    setRewardToForm(Dt);
+                }
             }
+            bntUpdate.Enabled = ViewState["RewardID"] != null;
         }
     }
 
@@ -190,7 +194,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
         {
             scriptRadio = "document.getElementsByName(\"ckRdoActive\")[1].checked = \"true\"; ";
         }
-        getGvProduct(Session["RewardID"].ToString());
+        getGvProduct(ViewState["RewardID"].ToString());
         scriptRadio += "ShowProduct();";
     }
 
@@ -299,6 +303,28 @@ public partial class RewardEditPromo : System.Web.UI.Page
                         script = "alert('Please insert start date.');";
                     }
                 }
+                else if (!DateTime.TryParseExact(TxtStartDate.Text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime tmpDate) || (txtEndDate.Text != "" && !DateTime.TryParseExact(txtEndDate.Text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out tmpDate)))
+                {
+                    if (lang == 2)
+                    {
+                        script = "alert('กรุณากำหนด วันที่ให้ถูกต้อง');";
+                    }
+                    else
+                    {
+                        script = "alert('Invalid date.');";
+                    }
+                }
+                else if (!double.TryParse(txtPerPrice.Text, out double tmpPrice) || !double.TryParse(txtStartPrice.Text, out tmpPrice))
+                {
+                    if (lang == 2)
+                    {
+                        script = "alert('กรุณากำหนด ราคาให้ถูกต้อง');";
+                    }
+                    else
+                    {
+                        script = "alert('Invalid price.');";
+                    }
+                }
                 else
                 {
                     check = true;
@@ -357,7 +383,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
                 {
                     script = "alert('Delete Success.');";
                 }
-                getGvProduct(Session["RewardID"].ToString());
+                getGvProduct(ViewState["RewardID"].ToString());
                 scriptRadio += "ShowProduct();";
             }
             catch (Exception ex)
@@ -395,12 +421,12 @@ public partial class RewardEditPromo : System.Web.UI.Page
         if (ckData)
         {
             string strQuery = "update rewardpointsetting set ";
-            strQuery = strQuery + "PointBaseOn = '" + Session["typeReward"].ToString() + "'\r\n";
+            strQuery = strQuery + "PointBaseOn = '" + ViewState["typeReward"].ToString() + "'\r\n";
             strQuery = strQuery + ",RewardName = '" + MySqlHelper.EscapeString(txtName.Text) + "'\r\n";
-            strQuery = strQuery + ",StartPointTime = { d '" + Convert.ToDateTime(TxtStartDate.Text).ToString("yyyy-MM-dd") + "'}\r\n";
+            strQuery = strQuery + ",StartPointTime = { d '" + DateTime.ParseExact(TxtStartDate.Text, "d/M/yyyy", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'}\r\n";
             if (txtEndDate.Text != "")
             {
-                strQuery = strQuery + ",EndPointTime = { d '" + Convert.ToDateTime(txtEndDate.Text).ToString("yyyy-MM-dd") + "'}\r\n";
+                strQuery = strQuery + ",EndPointTime = { d '" + DateTime.ParseExact(txtEndDate.Text, "d/M/yyyy", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'}\r\n";
             }
             else
             {
@@ -421,7 +447,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
             }
             strQuery = strQuery + ",updateBy = " + Session["StaffID"] + "";
             strQuery = strQuery + "\r\n,UpdateDate = now()";
-            strQuery = strQuery + "\r\n where RewardSettingID = '" + Session["RewardID"].ToString() + "'";
+            strQuery = strQuery + "\r\n where RewardSettingID = '" + ViewState["RewardID"].ToString() + "'";
             try
             {
                 objDB.sqlExecute(strQuery, objConn);

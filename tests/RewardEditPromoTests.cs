@@ -86,9 +86,19 @@ public class RewardEditPromoTests
     }
 
     [Fact]
+    public async Task OpenWithoutAReward_ShowsTheFormWithEditDisabled()
+    {
+        await Open(1);
+        foreach (string query in new[] { "", "?KeyID=999" })
+            Assert.Contains("value=\"Edit\" disabled=\"disabled\" id=\"bntUpdate\"", await client.GetStringAsync(Site + "/src/RewardEditPromo.aspx" + query));
+    }
+
+    [Fact]
     public async Task SaveEdits_AreReadBackAfterTheReload()
     {
-        string saved = await Post(2, Fields(await Open(2)), new Dictionary<string, string>
+        var form = Fields(await Open(2));
+        await Open(1); // another reward, opened in another tab of the same session
+        string saved = await Post(2, form, new Dictionary<string, string>
         {
             ["txtName"] = "Member Points Plus", ["TxtStartDate"] = "05/02/2026", ["txtEndDate"] = "31/12/2026",
             ["txtPoint"] = "4", ["ckRdoActive"] = "Y", ["bntUpdate"] = "Edit",
@@ -98,6 +108,7 @@ public class RewardEditPromoTests
         foreach (string value in new[] { "value=\"Member Points Plus\"", "value=\"05/02/2026\"", "value=\"31/12/2026\"", "value=\"4.00\"" })
             Assert.Contains(value, html);
         Assert.Contains("getElementsByName(\"ckRdoActive\")[0].checked", html);
+        Assert.Contains("value=\"Coffee Month\"", await Open(1));
     }
 
     [Theory]
@@ -105,6 +116,8 @@ public class RewardEditPromoTests
     [InlineData("txtPoint", "0", "Please insert point more than 0.")]
     [InlineData("txtPoint", "many", "Invalid point.")]
     [InlineData("TxtStartDate", "", "Please insert start date.")]
+    [InlineData("txtEndDate", "31/02/2026", "Invalid date.")]
+    [InlineData("txtPerPrice", "", "Invalid price.")]
     public async Task SaveEdits_WithAFormFault_AlertsAndSavesNothing(string field, string value, string message)
     {
         string answer = await Post(1, Fields(await Open(1)), new Dictionary<string, string>
