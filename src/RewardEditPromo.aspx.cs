@@ -34,10 +34,9 @@ public partial class RewardEditPromo : System.Web.UI.Page
             if (Request.QueryString["KeyID"] != null && Request.QueryString["KeyID"].ToString() != "")
             {
                 string KeyID = Request.QueryString["KeyID"].ToString();
-                DataTable Dt;
                 getDdlRewardType();
                 getDdlRoundingUpType();
-                Dt = getDetailReward(KeyID);
+                DataTable Dt = getDetailReward(KeyID);
                 if (Dt.Rows.Count > 0)
                 {
                     ViewState["typeReward"] = Dt.Rows[0]["BaseOnID"].ToString();
@@ -160,8 +159,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
         strQuery += " from rewardpointsetting t1  \r\n";
         strQuery += " left join rewardpointbaseon t4 on t1.PointBaseOn = t4.BaseOnID  \r\n";
         strQuery += " where t1.Deleted = 0 and t1.RewardSettingID = '" + MySqlHelper.EscapeString(KeyID) + "'";
-        DataTable crDt = objDB.List(strQuery, objConn);
-        return crDt;
+        return objDB.List(strQuery, objConn);
     }
 
     void setRewardToForm(DataTable dtData)
@@ -204,10 +202,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
 
         foreach (GridViewRow GvRow in Gv.Rows)
         {
-
-            bool result = ((CheckBox)GvRow.FindControl("ckID")).Checked;
-
-            if (result)
+            if (((CheckBox)GvRow.FindControl("ckID")).Checked)
             {
                 checkedOrders.Add(GvRow.Cells[1].Text);
 
@@ -256,8 +251,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
         strQuery += "left join productgroup t4 on t3.productgroupid = t4.productgroupid   \r\n";
         strQuery = strQuery + "where RewardSettingID =" + keyID;
         strQuery += " \r\n order by t4.ProductGroupName,t3.ProductDeptName,ProductName ";
-        DataTable crDt = objDB.List(strQuery, objConn);
-        GvProduct.DataSource = crDt;
+        GvProduct.DataSource = objDB.List(strQuery, objConn);
         GvProduct.DataBind();
     }
 
@@ -416,9 +410,8 @@ public partial class RewardEditPromo : System.Web.UI.Page
 
     protected void bntUpdate_Click(object sender, EventArgs e)
     {
-        bool ckData = ckDataFrom();
         int lang = Convert.ToInt32(Session["LangID"]);
-        if (ckData)
+        if (ckDataFrom())
         {
             string strQuery = "update rewardpointsetting set ";
             strQuery = strQuery + "PointBaseOn = '" + ViewState["typeReward"].ToString() + "'\r\n";
