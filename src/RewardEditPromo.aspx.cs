@@ -31,9 +31,9 @@ public partial class RewardEditPromo : System.Web.UI.Page
         if (!IsPostBack)
         {
 
-            if (Request.QueryString["KeyID"] != null && Request.QueryString["KeyID"].ToString() != "")
+            if (Request.QueryString["KeyID"] != null && Request.QueryString["KeyID"] != "")
             {
-                string KeyID = Request.QueryString["KeyID"].ToString();
+                string KeyID = Request.QueryString["KeyID"];
                 getDdlRewardType();
                 getDdlRoundingUpType();
                 DataTable Dt = getDetailReward(KeyID);
@@ -274,7 +274,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
         {
             try
             {
-                double tmpPoint = Convert.ToDouble(txtPoint.Text.ToString());
+                double tmpPoint = Convert.ToDouble(txtPoint.Text);
                 if (tmpPoint <= 0)
                 {
                     if (lang == 2)
@@ -352,7 +352,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
             {
                 if (strQuery == "")
                 {
-                    strQuery = strQuery + " Delete from rewardpointproductsetting where RewardSettingID =" + "'" + MySqlHelper.EscapeString(Request.QueryString["KeyID"].ToString()) + "'" + " and ProductID in ('" + checkOrd[i] + "'";
+                    strQuery = strQuery + " Delete from rewardpointproductsetting where RewardSettingID ='" + MySqlHelper.EscapeString(Request.QueryString["KeyID"].ToString()) + "' and ProductID in ('" + checkOrd[i] + "'";
                 }
                 else
                 {
@@ -362,7 +362,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
             strQuery = strQuery + ")";
 
             string strQuery2 = "update rewardpointsetting set ";
-            strQuery2 = strQuery2 + " updateBy = " + Session["StaffID"] + "";
+            strQuery2 = strQuery2 + " updateBy = " + Session["StaffID"];
             strQuery2 = strQuery2 + " \r\n,UpdateDate = now()";
             strQuery2 = strQuery2 + " \r\n where RewardSettingID = '" + MySqlHelper.EscapeString(Request.QueryString["KeyID"].ToString()) + "'";
             try
@@ -428,7 +428,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
             strQuery = strQuery + ",CalculatePrice = '" + Convert.ToDouble(txtPerPrice.Text) + "'\r\n";
             strQuery = strQuery + ",PerPoint = '" + Convert.ToDouble(txtPoint.Text) + "'\r\n";
             strQuery = strQuery + ",StartPriceForCalculatePoint = '" + Convert.ToDouble(txtStartPrice.Text) + "'\r\n";
-            strQuery = strQuery + ",IsPointRoundingUp = '" + MySqlHelper.EscapeString(DdlRoundingUp.SelectedItem.Value.ToString()) + "'\r\n";
+            strQuery = strQuery + ",IsPointRoundingUp = '" + MySqlHelper.EscapeString(DdlRoundingUp.SelectedItem.Value) + "'\r\n";
             strQuery = strQuery + ",Description = '" + MySqlHelper.EscapeString(txtNote.Text) + "' \r\n";
             if (Request.Form["ckRdoActive"].ToString() == "Y")
             {
@@ -438,7 +438,7 @@ public partial class RewardEditPromo : System.Web.UI.Page
             {
                 strQuery = strQuery + ",Activated = 0 \r\n";
             }
-            strQuery = strQuery + ",updateBy = " + Session["StaffID"] + "";
+            strQuery = strQuery + ",updateBy = " + Session["StaffID"];
             strQuery = strQuery + "\r\n,UpdateDate = now()";
             strQuery = strQuery + "\r\n where RewardSettingID = '" + ViewState["RewardID"].ToString() + "'";
             try
