@@ -45,7 +45,7 @@ public class RewardEditPromoTests
 
     // An UpdatePanel postback; its answer (a delta) is turned back into the panel's html and hidden inputs.
     // html is the page as the browser holds it: the first answer with what later postbacks changed after it.
-    async Task<string> PostAsync(int keyID, string html, string target, params string[] more)
+    async Task<string> PanelPostBack(int keyID, string html, string target, params string[] more)
     {
         var change = new Dictionary<string, string> { ["ScriptManager1"] = "UpdatePanel1|" + target, ["__ASYNCPOST"] = "true" };
         if (target.StartsWith("LinkButton")) change["__EVENTTARGET"] = target; else change[target] = "Delete";
@@ -132,7 +132,7 @@ public class RewardEditPromoTests
     public async Task DeleteCheckedProducts_RemovesThemAndKeepsTheRest()
     {
         string html = await Open(2);
-        string answer = await PostAsync(2, html, "bntDeleteProduct", CheckBoxOf(html, "Muffin"));
+        string answer = await PanelPostBack(2, html, "bntDeleteProduct", CheckBoxOf(html, "Muffin"));
         Assert.Single(Regex.Matches(answer, "alert\\('Delete Success.'\\)"));
         html = await Open(2);
         Assert.Equal("", CheckBoxOf(html, "Muffin"));
@@ -142,7 +142,7 @@ public class RewardEditPromoTests
     [Fact]
     public async Task DeleteWithNothingChecked_AsksForASelection()
     {
-        string answer = await PostAsync(1, await Open(1), "bntDeleteProduct");
+        string answer = await PanelPostBack(1, await Open(1), "bntDeleteProduct");
         Assert.Contains("alert('Please select data more than 1.')", answer);
         Assert.NotEqual("", CheckBoxOf(await Open(1), "Espresso"));
     }
@@ -151,9 +151,9 @@ public class RewardEditPromoTests
     public async Task SelectAllThenClearAll_ChecksAndClearsTheBoxes()
     {
         string html = await Open(1);
-        string selected = await PostAsync(1, html, "LinkButtonSelectPro");
+        string selected = await PanelPostBack(1, html, "LinkButtonSelectPro");
         Assert.Equal(3, Regex.Matches(selected, "<input [^>]*type=\"checkbox\"[^>]*checked=\"checked\"").Count);
-        string cleared = await PostAsync(1, html + selected, "LinkButtonClearPro");
+        string cleared = await PanelPostBack(1, html + selected, "LinkButtonClearPro");
         Assert.Equal(3, Regex.Matches(cleared, "type=\"checkbox\"").Count);
         Assert.DoesNotContain("checked=", cleared);
     }
